@@ -23,7 +23,8 @@ public class GAConfig
     public string OS = SystemInfo.operatingSystem;
     public string Timezone = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).ToString();
     public string SDKVersion = SDK_VERSION;
-    public string AnalyticsEndpoint = ANALYTICS_URL;
+    // BRASABEX_ANALYTICS_URL points the SDK at another collector.
+    public string AnalyticsEndpoint = Environment.GetEnvironmentVariable("BRASABEX_ANALYTICS_URL") ?? ANALYTICS_URL;
 
     public Dictionary<string, Func<string>> PayloadAdditions = new Dictionary<string,Func<string>>();
 

@@ -421,9 +421,7 @@ public class Game : MonoBehaviour
 				pickType = (Tile.TileType)Random.Range(MinLevel, MaxLevel);
 			} else
 			{
-				// Random.Range with int arguments excludes the upper bound, so the last type in
-				// the pool is never picked here.
-				pickType = pool[Random.Range(0, pool.Count - 1)];
+				pickType = pool[Random.Range(0, pool.Count)];
 				pool.Remove(pickType);
             }
 			
@@ -692,6 +690,7 @@ public class Game : MonoBehaviour
 								GameObject foundTile = Tiles[key];
 								Tiles.Remove(key);
 								Grid.PutTile(new Tile(tile.Position, Tile.TileType.ZERO));
+								BlocksRemovedByExplosion++;
 								
 								foundTile.transform.localPosition = new Vector3(foundTile.transform.localPosition.x,
 								                                                foundTile.transform.localPosition.y,
@@ -703,11 +702,6 @@ public class Game : MonoBehaviour
 								.SetEase(Ease.InBack)
 								.OnComplete(() => {
 									Object.DestroyImmediate(foundTile);
-									
-									// This counter is only incremented when the animation
-									// finishes, so a game that ends first may report fewer
-									// explosion removals.
-									BlocksRemovedByExplosion++;
 								});
 							}
 						}
