@@ -142,7 +142,12 @@ public static class Host
 	// Presses on the piece in the tray, drags it so its first tile lies on the cell, holds a frame and releases.
 	public static void Drop(int row, int cell)
 	{
-		Transform piece = UnityEngine.Object.FindObjectsOfType<TileGroupComponent>().First().transform;
+		TileGroupComponent group = UnityEngine.Object.FindObjectsOfType<TileGroupComponent>().FirstOrDefault();
+		if (group == null)
+		{
+			return;
+		}
+		Transform piece = group.transform;
 		Transform grid = UnityEngine.Object.FindObjectsOfType<Transform>().First(t => t.gameObject.name == "Grid");
 		Camera camera = Camera.main;
 		Input.mousePosition = camera.WorldToScreenPoint(piece.position);

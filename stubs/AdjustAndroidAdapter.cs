@@ -10,7 +10,7 @@ namespace com.brataren.analytics
 	{
 		public override void TrackEvent(string eventName, Dictionary<string, string> parameters)
 		{
-			Debug.Log("[Adjust] " + eventName + " " + string.Join(", ", (parameters ?? new Dictionary<string, string>()).Select(p => p.Key + "=" + p.Value)));
+			Debug.Log("[Adjust] " + eventName + " " + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value)));
 		}
 	}
 }
