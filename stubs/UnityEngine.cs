@@ -135,7 +135,7 @@ namespace UnityEngine
 			copy.transform.position = position;
 			foreach (Component component in source.m_components.Where(c => !(c is Transform)))
 			{
-				copy.Attach(component.CloneTo(copy));
+				copy.Attach(component.Clone());
 			}
 			return copy as T;
 		}
@@ -204,7 +204,7 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		internal Component CloneTo(GameObject owner) { return (Component)MemberwiseClone(); }
+		internal Component Clone() { return (Component)MemberwiseClone(); }
 	}
 
 	// Positions, scales and the tree; rotation is kept but, as nothing rotated has children, not applied.
