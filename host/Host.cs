@@ -186,7 +186,7 @@ public static class Host
 		}
 		UIManager ui = UIManager.Instance();
 		screen.AppendLine("score: " + ui.ScoreText.text + "  high score: " + ui.HighscoreText.text);
-		if (ui.GameOverText.text != "")
+		if (IsGameOverScreen())
 		{
 			screen.AppendLine("GAME OVER: " + ui.GameOverText.text);
 		}

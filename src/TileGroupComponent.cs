@@ -19,7 +19,8 @@ public class TileGroupComponent : MonoBehaviour
 	{
 		int height = Game.Instance().GridHeight;
 		float bottom = height / 2 - (height - 1);
-		return new Vector3(-Center.x, bottom - 2 - Center.y, 0);
+		Vector3 center = Center;
+		return new Vector3(-center.x, bottom - 2 - center.y, 0);
 	}
 
 	public Vector3 GetTrayPosition()
