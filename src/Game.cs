@@ -270,7 +270,7 @@ public class Game : MonoBehaviour
 		int maxCount = Mathf.Max(GridWidth, GridHeight);
 		// The camera size grows with the larger grid side and the screen aspect ratio, so the
 		// board fits the width on portrait screens.
-		Camera.main.orthographicSize = maxCount * Screen.height / Screen.width * 0.7f;
+		Camera.main.orthographicSize = maxCount * (float)Screen.height / Screen.width * 0.7f;
 		
 		// Board offset
 		BoardContainer.transform.position = new Vector3((GridWidth - 1) * 0.5f * -1,
@@ -652,7 +652,7 @@ public class Game : MonoBehaviour
 		if (founds.Count > 0)
 		{
 			// Recursive call (chain it)
-			iterations += CheckMatches(founds, iterations);
+			iterations = CheckMatches(founds, iterations);
 		}
 
 		return iterations;
@@ -782,7 +782,7 @@ public class Game : MonoBehaviour
 		}
 
 		// Pick
-		if (ClickTarget == null && Input.GetMouseButtonDown(0))
+		if (ClickTarget == null && State == GameState.READY && Input.GetMouseButtonDown(0))
 		{
 			RaycastHit2D hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
 			if (hit.collider != null && hit.collider.transform.parent != null && hit.collider.transform.parent.GetComponent<TileGroupComponent>() != null)
@@ -857,6 +857,7 @@ public class Game : MonoBehaviour
 					{	// Check destination to drop, and put up in grid system
 						BlocksUsed += tmp.transform.childCount;
 						Moves++;
+						isRotatable = false;
 						
 						// When droped directly transform previous position, sometimes it will be fast if have long way
 						// So, we need to control duration with distance between drop point and target

@@ -157,6 +157,8 @@ public class GameTests : HostTest
 		Play("start");
 		Host.Drop(0, 0);
 		Assert.Equal(GameState.ANIMATING, game.State);
+		// A press on the piece while it flies to the board picks nothing.
+		Host.Drop(2, 2);
 
 		Play("pause");
 		Assert.Equal(GameState.PAUSED, game.State);

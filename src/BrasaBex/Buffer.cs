@@ -74,9 +74,10 @@ namespace BrasaBex
 
 		private void LoadFromFile()
 		{
+			EncryptedLocalReader reader = null;
             try
             {
-				EncryptedLocalReader reader = new EncryptedLocalReader(m_filename, encryptionkey, encryptioniv);
+				reader = new EncryptedLocalReader(m_filename, encryptionkey, encryptioniv);
 				String data = reader.ReadLine();
 				while (data != null)
 				{
@@ -84,12 +85,18 @@ namespace BrasaBex
 					m_buffer.Add(anEvent);
 					data = reader.ReadLine();
 				}
-				reader.Close();
 
             }
             catch (Exception e)
             {
                 Debug.LogError("[GA, Buffer] Failed to load from buffer: " + e);
+            }
+            finally
+            {
+				if (reader != null)
+				{
+					reader.Close();
+				}
             }
 		}
 
