@@ -43,7 +43,7 @@ public class Game : MonoBehaviour
 
 	private GameState _state;
 
-	// Need to pause when state is ready (user might accidentally pause g_game during animation).
+	// Need to pause when state is ready (user might accidentally pause the game during animation).
 	bool PauseWhenGameStateReady = false;
 	private Grid Grid;
 	private GameObject GridContainer;
@@ -211,15 +211,9 @@ public class Game : MonoBehaviour
 	/// </summary>
 	public void RestartGame()
 	{
-		int width = GridWidth;
-		int height = GridHeight;
-		
 		// A grid with a side of 2 or less is replaced with 5 on that side.
-		if (width <= 2) width = 5;
-		if (height <= 2) height = 5;
-		
-		GridWidth = width;
-		GridHeight = height;
+		if (GridWidth <= 2) GridWidth = 5;
+		if (GridHeight <= 2) GridHeight = 5;
 		
 		State = GameState.IDLE;
 		
@@ -355,7 +349,7 @@ public class Game : MonoBehaviour
 			}
 		}
 
-		GameObject obj = Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject obj = Instantiate(prefab, Vector3.zero, Quaternion.identity);
 		obj.transform.SetParent(container.transform);
 
 		if (obj.GetComponent<TileComponent>() == null)
@@ -374,7 +368,6 @@ public class Game : MonoBehaviour
 	/// </summary>
 	private void UpdateLevel(int level)
 	{
-		int oldLevel = TileLevel;
 		// TileLevel is capped at MaxTileType. MinLevel is always reset to 1, so new pieces contain
 		// types 1 to TileLevel + 1, e.g. 1 to 3 at level 2.
 		TileLevel = Mathf.Min(level, (int)MaxTileType);
@@ -606,7 +599,7 @@ public class Game : MonoBehaviour
 				{
                     DOVirtual.DelayedCall(0.3f, () =>
                     {
-                        GameObject anim = Instantiate(ExplosionAnimation, Vector3.zero, Quaternion.identity) as GameObject;
+                        GameObject anim = Instantiate(ExplosionAnimation, Vector3.zero, Quaternion.identity);
                         anim.GetComponent<SpriteRenderer>().sortingLayerName = "Explosion";
                         anim.name = "EXPLOSION";
                         anim.transform.SetParent(GridContainer.transform);
@@ -830,11 +823,11 @@ public class Game : MonoBehaviour
 					// Calculate new position
 					newPos = GridContainer.transform.TransformPoint(dropTile.ToVector2(true));
 					newPos.z = -1f;
-					GameObject tmp = ClickTarget;
+					GameObject piece = ClickTarget;
 
 					// Every tile in the piece must land on an empty in-grid cell, otherwise the
 					// whole piece returns to the tray.
-					foreach (Transform item in tmp.transform)
+					foreach (Transform item in piece.transform)
 					{
 						dropTile = Tile.TilePosition.FromVector2(GridContainer.transform.InverseTransformPoint(item.position), true);
 						
@@ -855,22 +848,22 @@ public class Game : MonoBehaviour
 					}
 					if (!returnToStart)
 					{	// Check destination to drop, and put up in grid system
-						BlocksUsed += tmp.transform.childCount;
+						BlocksUsed += piece.transform.childCount;
 						Moves++;
 						isRotatable = false;
 						
 						// When droped directly transform previous position, sometimes it will be fast if have long way
 						// So, we need to control duration with distance between drop point and target
 						// NOTE: 0.03 multiply value for duration (is enough :/
-						tmp.transform.DOMove(newPos, Vector2.Distance(startPos, newPos) * 0.03f).OnComplete(() =>
+						piece.transform.DOMove(newPos, Vector2.Distance(startPos, newPos) * 0.03f).OnComplete(() =>
 						{
-							tmp.transform.DOScale(1f, 0.2f).OnComplete(()=>{
+							piece.transform.DOScale(1f, 0.2f).OnComplete(()=>{
 								List<Tile> founds = new List<Tile>();
 								// Tiles are taken from the last child because reparenting removes
 								// each child from the group, which shifts the indices.
-								while (tmp.transform.childCount > 0)
+								while (piece.transform.childCount > 0)
 								{
-									Transform child = tmp.transform.GetChild(tmp.transform.childCount - 1);
+									Transform child = piece.transform.GetChild(piece.transform.childCount - 1);
 								
 									BoxCollider2D collider = child.GetComponent<BoxCollider2D>();
 									if (collider != null)
@@ -894,9 +887,9 @@ public class Game : MonoBehaviour
 								}
 								
 								// bazı durumlar öyle bir yerden yaylıp geliyoki animasyon stili sinir bozucu oluyor.
-								founds = founds.OrderBy(o => (int)o.Type).ToList();
+								founds = founds.OrderBy(o => o.Type).ToList();
 								
-								Object.DestroyImmediate(tmp);
+								Object.DestroyImmediate(piece);
 								// foundDelay is reset for each drop so the merge animations start
 								// without delay.
 								foundDelay = 0;
@@ -924,10 +917,10 @@ public class Game : MonoBehaviour
 				if (returnToStart)
 				{
 					newPos = ClickTarget.GetComponent<TileGroupComponent>().GetTrayPosition();
-					GameObject tmp = ClickTarget;
+					GameObject piece = ClickTarget;
 					
-					tmp.transform.DOMove(newPos, Vector2.Distance(startPos, newPos) * 0.03f).OnComplete(()=>{
-						tmp.transform.DOScale(1, 0.2f).OnComplete(()=>{
+					piece.transform.DOMove(newPos, Vector2.Distance(startPos, newPos) * 0.03f).OnComplete(()=>{
+						piece.transform.DOScale(1, 0.2f).OnComplete(()=>{
 							State = GameState.READY;
 						});
 					});
@@ -1077,7 +1070,7 @@ public class Game : MonoBehaviour
 				PauseWhenGameStateReady = true;
 			} else
 			{
-				State = paused ? GameState.PAUSED : GameState.READY;
+				State = GameState.PAUSED;
 			}
 				
 		} else
