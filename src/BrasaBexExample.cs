@@ -18,7 +18,7 @@ public class BrasaBexExample : MonoBehaviour {
     {
     }
 
-    public string Five()
+    public string GetPayloadValue()
     {
         return "6";
     }
@@ -33,8 +33,8 @@ public class BrasaBexExample : MonoBehaviour {
                                 .SetMode(Mode.DEBUG)
                                 .SetUserId("userId")
                                 .SetIDFA("IDFA")
-                                .AddToPayload("currentLevel", Five)
-                                .AddToPayload("balance", Five);
+                                .AddToPayload("currentLevel", GetPayloadValue)
+                                .AddToPayload("balance", GetPayloadValue);
             GA.Init(config);
         }
         if (GUI.Button(new Rect(getLeftMargin(), getTopMargin(3), getWidth(), getHeight()), "Track Event"))

@@ -47,13 +47,13 @@ namespace BrasaBex
 				dict.Add("idfa_gaid", config.IDFA);
 				dict.Add("device", config.Device);
 				dict.Add("os", config.OS);
-				dict.Add("app_version", config.ApplicationVersion.ToString());
+				dict.Add("app_version", config.ApplicationVersion);
 				dict.Add("tz", config.Timezone);
 				break;
 
 			case EventType.LOGIN:
-				dict.Add("app_version", config.ApplicationVersion.ToString());
-				dict.Add("sdk_version", config.SDKVersion.ToString());
+				dict.Add("app_version", config.ApplicationVersion);
+				dict.Add("sdk_version", config.SDKVersion);
 				break;
 
 			case EventType.REVENUE:
